@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ChinaHider : MonoBehaviour {
+    public bool hideInChina = true;
+
+    void Awake() {
+        gameObject.SetActive(!hideInChina);
+    }
+
+    void Update() {}
+}

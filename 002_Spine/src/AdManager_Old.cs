@@ -90,7 +90,7 @@ public class AdManager_Old : MonoBehaviour
 	public static void Rewarded(Button button, string parameter)
 	{
 		Game.instance.dialog_RV.Show("skip_mission_text", delegate(Int32 b) {
-			if(b > 0)
+			if(b == 0)
 			{
 				if(rewardedAvailable)
 				{
@@ -117,6 +117,7 @@ public class AdManager_Old : MonoBehaviour
 		if(Mission.current != null)
 		{
 			Mission.current.Skip();
+			lastRewarded = DateTime.Now;
 			
 			Unlockable.CheckAll ();
 			Achievement.CheckAll ();

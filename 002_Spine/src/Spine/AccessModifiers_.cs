@@ -144,6 +144,12 @@ public class Sfx : BaseClass
 	{
 		list.Remove(this);
 	}
+
+	[Button.ActionAttribute]
+	public static void ToggleSound(Button button, string parameter)
+	{
+		muted = !muted;
+	}
 }
 
 public class ShowVar : BaseClass
@@ -720,13 +726,13 @@ public class VarAttribute : Attribute
 	public int defaultValue;
 	public string format;
 	
-	public VarAttribute(string name, string description, bool perGame, int defaultValue, string format = null)
+	public VarAttribute(string name, string description, bool perGame = true, int defaultValue = 0, string unit = null)
 	{
 		this.name = name;
 		this.description = description;
 		this.perGame = perGame;
 		this.defaultValue = defaultValue;
-        this.format = format;
+        this.format = unit;
 	}
 }
 

@@ -46,7 +46,7 @@ public class UnlockableItem : SettingsBase {
         this.id = id;
         this.unlockable = unlockable;
 
-        this.unlocked = true;
+        this.unlocked |= BackBone.themesUnlocked;
 
         if (! unlocked) {
             unlocked = EncryptedPlayerPrefs.GetInt("unlockable_" + unlockable.id + "_" + this.id, 0) == 1;

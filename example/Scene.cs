@@ -92,7 +92,7 @@ public static class Scene
         themes.template.activeWhenSelected = Part("Selected", item.transform, 0, 1.5f);
         themes.template.activeWhenUnlocked = Part("Unlocked", item.transform, 0, -1.5f);
         themes.btn = Btn("Confirm", themes.transform, 0, -5, "Message Select", "Back");
-        var confirmText = Obj("ConfirmText", themes.btn.transform, 0, -5);
+        var confirmText = Obj("ConfirmText", themes.btn.transform, 0, 0);
         Text(confirmText, "Select");
         themes.btnText = Follow(confirmText);
         Btn("Exit", themes.transform, -3.5f, 7, "Message Exit");

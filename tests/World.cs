@@ -59,16 +59,16 @@ static class World
         Run("seconds 4");
     }
 
-    public static GameObject Find(string name)
+    public static GameObject Find(string name, int nth = 1)
     {
         foreach (var go in EngineHost.Objects())
-            if (go.name == name && go.activeInHierarchy) return go;
+            if (go.name == name && go.activeInHierarchy && --nth == 0) return go;
         return null;
     }
 
-    public static string Text(string name)
+    public static string Text(string name, int nth = 1)
     {
-        var go = Find(name);
+        var go = Find(name, nth);
         return go.GetComponent<TextMeshPro>() != null ? go.GetComponent<TextMeshPro>().text : go.GetComponent<TextMesh>().text;
     }
 

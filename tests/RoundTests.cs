@@ -7,6 +7,7 @@ public class RoundTests
     [Fact]
     public void StartLoadsSettingsAndShowsTheBestScoreAtHome()
     {
+        Assert.Equal("Best 40", World.bestAtFirstLoad);
         World.Home();
         Assert.Equal("market://details?id=com.example.dots", BackBone.settings.store);
         Assert.Equal("Classic", Translations.instance.translations["theme_classic"]);

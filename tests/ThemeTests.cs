@@ -44,7 +44,7 @@ public class ThemeTests
     {
         World.Home();
         var themes = Unlockable.lookup["themes"];
-        if (themes.items[1].unlocked) return;
+        themes.items[1].unlocked = false;
         Badge.Set("unlockable_themes", 2);
         World.Run("click Themes", "frames 30");
         Assert.Equal(0, Badge.Get("unlockable_themes"));

@@ -14,13 +14,17 @@ static class World
 {
     public static readonly string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
     public static bool hintAtFirstLoad;
+    public static string bestAtFirstLoad;
 
+    /// <summary>The run starts on the stats an earlier run saved: 100 points over 5 games, 40 the best.</summary>
     static World()
     {
         Application.persistentDataPath = data;
+        PlayerPrefs.SetString("var_store", Encryption.Encrypt("type;last;prev;total;count;highest\nscore;12;9;100;5;40"));
         EngineHost.Load(Scene.Build);
         Program.Frames(3);
         hintAtFirstLoad = Find("Hint") != null;
+        bestAtFirstLoad = Text("Best");
     }
 
     public static void Run(params string[] commands)

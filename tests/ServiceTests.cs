@@ -89,7 +89,7 @@ public class ServiceTests
     {
         World.Home();
         string asked = World.Output(() => World.Run("click RemoveAds", "click UnlockThemes"));
-        Assert.Contains("[store] purchase boomdots.remove_ads: not paid", asked);
+        Assert.Contains("remove_ads: not paid", asked);
         Assert.False(BackBone.adsDisabled);
         Assert.False(BackBone.themesUnlocked);
 

@@ -103,6 +103,8 @@ public static class Scene
         dialog.textTimer = Text(Obj("Timer", dialog.transform, 0, 1), "");
         dialog.textA = Btn("A", dialog.transform, -1.5f, -1, "ButtonResponder 0").GetComponent<TextMeshPro>();
         dialog.textB = Btn("B", dialog.transform, 1.5f, -1, "ButtonResponder 1").GetComponent<TextMeshPro>();
+        dialog.textA.text = "Yes";
+        dialog.textB.text = "No";
 
         var game = Obj("Game", null, 0, 0).AddComponent<Game>();
         backBone.game = game;

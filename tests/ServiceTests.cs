@@ -19,7 +19,7 @@ public class ServiceTests
         Assert.True(Advertisement.bannerVisible);
 
         World.Play();
-        AdManager_Old.timeSinceLastRewardAsk = 3;
+        AdManager_Old.timeSinceLastRewardAsk = 1;
         Assert.DoesNotContain("[ads] video", World.Output(World.Die));
         World.Play();
         Assert.Contains("[ads] video shown: Finished", World.Output(World.Die));

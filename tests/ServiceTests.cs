@@ -19,8 +19,13 @@ public class ServiceTests
         Assert.True(Advertisement.bannerVisible);
 
         World.Play();
-        AdManager_Old.timeSinceLastRewardAsk = 1;
-        Assert.DoesNotContain("[ads] video", World.Output(World.Die));
+        string asked = World.Output(() => {
+            Game.instance.player.tc.position = new Vector3(0f, Camera.main.transform.position.y - 9f, 0f);
+            while (BackBone.instance.playing) Program.Frames(1);
+            AdManager_Old.timeSinceLastRewardAsk = 0;
+            World.Run("seconds 6");
+        });
+        Assert.DoesNotContain("[ads] video", asked);
         World.Play();
         Assert.Contains("[ads] video shown: Finished", World.Output(World.Die));
         Assert.Equal(0, AdManager_Old.counter);

@@ -279,7 +279,6 @@ namespace UnityEngine
         }
 
         public static void SetString(string key, string value) { all[key] = value; }
-        public static bool HasKey(string key) { return all.ContainsKey(key); }
         public static void DeleteKey(string key) { all.Remove(key); }
 
         public static void Save()

@@ -1,3 +1,4 @@
+using System.Linq;
 using Spine;
 using UnityEngine;
 using Xunit;
@@ -104,10 +105,12 @@ public class ScoreTests
     {
         World.Home();
         bool before = Sfx.muted;
-        World.Run("click Sound");
-        World.Run("click Play", "frames 2");
+        World.Run("click Sound", "click Play", "frames 2");
         Assert.Equal(!before, Sfx.muted);
-        Assert.All(Sfx.list, sfx => Assert.Equal(!before, sfx.ac.mute));
+        var sounds = EngineHost.Objects().Where(go => go.activeInHierarchy && go.GetComponent<Sfx>() != null).Select(go => go.GetComponent<Sfx>()).ToList();
+        Assert.NotEmpty(sounds);
+        Assert.All(sounds, sfx => Assert.Contains(sfx, Sfx.list));
+        Assert.All(sounds, sfx => Assert.Equal(!before, sfx.ac.mute));
         Assert.Equal(before ? 0 : 1, EncryptedPlayerPrefs.GetInt("sfx_muted", -1));
         World.Home();
         World.Run("click Sound");

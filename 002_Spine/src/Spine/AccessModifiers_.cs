@@ -140,7 +140,7 @@ public class Sfx : BaseClass
 		ac.mute = muted;
 	}
 	
-	void OnDisable()
+	void OnDestroy()
 	{
 		list.Remove(this);
 	}

@@ -107,7 +107,7 @@ public class ScoreTests
         bool before = Sfx.muted;
         World.Run("click Sound", "click Play", "frames 2");
         Assert.Equal(!before, Sfx.muted);
-        var sounds = EngineHost.Objects().Where(go => go.activeInHierarchy && go.GetComponent<Sfx>() != null).Select(go => go.GetComponent<Sfx>()).ToList();
+        var sounds = EngineHost.Objects().Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Sfx>()).Where(sfx => sfx != null).ToList();
         Assert.NotEmpty(sounds);
         Assert.All(sounds, sfx => Assert.Contains(sfx, Sfx.list));
         Assert.All(sounds, sfx => Assert.Equal(!before, sfx.ac.mute));

@@ -40,10 +40,10 @@ public class ServiceTests
         Assert.DoesNotContain("[ads]", shown);
     }
 
-    /// <summary>Five hits while a reward may be offered, then a miss: true when the dialog asks.</summary>
+    /// <summary>Five hits while a reward may be offered, then a miss or a fall: true when the dialog asks.</summary>
     static float launchedAt;
 
-    static bool Offered()
+    static bool Offered(bool fall = false)
     {
         AdManager_Old.timeSinceLastAd = 10;
         AdManager_Old.timeSinceLastRewardAsk = 30;
@@ -51,7 +51,8 @@ public class ServiceTests
         World.Play();
         for (int i = 0; i < 5; i++) World.Launch(0.6f);
         launchedAt = Game.instance.player.tc.position.y;
-        World.Launch(3f);
+        if (!fall) World.Launch(3f);
+        for (int i = 0; i < 900 && World.Find("DialogRV") == null; i++) Program.Frames(1);
         return World.Find("DialogRV") != null;
     }
 
@@ -59,13 +60,19 @@ public class ServiceTests
     public void AWatchedVideoBringsTheDotBackOnceARound()
     {
         Assert.True(Offered());
-        World.Run("click A", "frames 2");
+        World.Run("click A", "seconds 1");
         Assert.True(BackBone.instance.playing);
         Assert.Equal(launchedAt, Game.instance.player.tc.position.y);
         World.Launch(0.6f);
         Assert.Equal(6, Game.score);
         World.Die();
         Assert.NotNull(World.Find("Retry"));
+
+        Assert.True(Offered(fall: true));
+        World.Run("click A", "seconds 1");
+        Assert.True(Game.instance.player.gc.activeSelf);
+        Assert.Equal(launchedAt, Game.instance.player.tc.position.y);
+        World.Die();
 
         Assert.True(Offered());
         World.Run("click B", "seconds 3.5");
@@ -83,7 +90,7 @@ public class ServiceTests
 
         BackBone.adsDisabled = true;
         Assert.True(Offered());
-        string shown = World.Output(() => World.Run("click B", "frames 2"));
+        string shown = World.Output(() => World.Run("click A", "frames 2"));
         BackBone.adsDisabled = false;
         Assert.DoesNotContain("[ads]", shown);
         Assert.True(BackBone.instance.playing);

@@ -41,6 +41,13 @@ public class StartTests
         var score = VarManager.lookup["score"];
         Assert.Equal("Today's average " + Mathf.Floor(score.averageValueToday), World.Text("Average"));
         Assert.Equal("Best " + score.highestValue, World.Text("Best"));
+
+        var best = World.Find("Best").GetComponent<ShowVar>();
+        best.lerp = true;
+        best.enabled = false;
+        best.enabled = true;
+        World.Run("seconds 2");
+        Assert.Equal("Best " + score.highestValue, World.Text("Best"));
     }
 
     [Fact]

@@ -164,6 +164,7 @@ public class PlayerDot : BaseClass {
             bottom.LateUpdate();
             float dy = mct.position.y - bottom.tc.position.y;
             camY = tc.position.y + dy - 6f;
+            respawn_position = tc.position;
 
             camSpeed += 0.02f;
             if (camSpeed > 1.8f) camSpeed = 1.8f;
@@ -222,7 +223,7 @@ public class PlayerDot : BaseClass {
             ad = true;
 
             if (BackBone.adsDisabled) {
-                Game.instance.dialog_RV.Show(result => routine(true));
+                Game.instance.dialog_RV.Show(result => routine(result == 0));
             } else {
                 Game.instance.dialog_RV.Show(b => {
                     if (b == 0) {
@@ -242,6 +243,10 @@ public class PlayerDot : BaseClass {
         respawnCounter++;
         moving = false;
         tc.position = new Vector3(respawn_position.x, respawn_position.y, tc.position.z);
+        bottom.LateUpdate();
+        camY = tc.position.y + mct.position.y - bottom.tc.position.y - 6f;
+        mct.position = new Vector3(0f, camY, mct.position.z);
+        bottom.LateUpdate();
     }
     
     void ReallyDie() {

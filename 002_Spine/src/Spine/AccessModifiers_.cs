@@ -245,10 +245,11 @@ public class ShowVar : BaseClass
                 // Moves a fixed fraction of the remaining gap each frame, scaled by delta time, so
                 // it slows as it nears the value.
                 displayed = Mathf.Lerp(displayed, value, BackBone.deltaTime * 10);
-                if (!decimals)
-                    txt.text = prefix + Mathf.Round(displayed);
-                else
-                    txt.text = prefix + displayed;
+                string text = prefix + (decimals ? displayed : Mathf.Round(displayed));
+                if (txt != null)
+                    txt.text = text;
+                if (tmp != null)
+                    tmp.text = text;
 			}
 	}
 }

@@ -1097,7 +1097,7 @@ class VarStore
 
     public static string Migrate()
     {
-        var varioables = new List<string>();
+        var variables = new List<string>();
 
         var thisAssembly = typeof(VarManager).Assembly;
 
@@ -1110,7 +1110,7 @@ class VarStore
                 {
                     var att = atts[i] as VarAttribute;
                     if (att != null)
-                        varioables.Add(att.name);
+                        variables.Add(att.name);
                 }
             }
             foreach (var property in type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static))
@@ -1120,7 +1120,7 @@ class VarStore
                 {
                     var att = atts[i] as VarAttribute;
                     if (att != null)
-                        varioables.Add(att.name);
+                        variables.Add(att.name);
                 }
             }
         }
@@ -1144,7 +1144,7 @@ class VarStore
             csv += ";" + index + "_count";
         }
 
-        foreach (var item in varioables)
+        foreach (var item in variables)
         {
             csv += "\n";
             csv += item;

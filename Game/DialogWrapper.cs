@@ -11,7 +11,7 @@ public class DialogWrapper
 	/// </summary>
 	static DialogWrapper()
 	{
-		EtceteraAndroidManager.alertButtonClickedEvent += HandlealertButtonClickedEvent;
+		EtceteraAndroidManager.alertButtonClickedEvent += HandleAlertButtonClickedEvent;
 
 		EtceteraAndroidManager.askForReviewDontAskAgainEvent += delegate() {
 					DialogWrapper.dontRate = true;
@@ -153,11 +153,11 @@ public class DialogWrapper
 	/// Buttons are matched by label, so the handler gets the first index with that text: 0 for the
 	/// only or yes button, 1 for no.
 	/// </summary>
-	static void HandlealertButtonClickedEvent(String obj)
+	static void HandleAlertButtonClickedEvent(String label)
 	{
 		for(int i = 0; i < buttons.Length; i++)
 		{
-			if(buttons[i] == obj)
+			if(buttons[i] == label)
 			{
 				if(handler != null)
 				{

@@ -217,8 +217,7 @@ public class PlayerDot : BaseClass {
 
 
         bool ad = false;
-        var rr = AdManager_Old.instance;
-        if (!rr.DisableRV && AdManager_Old.timeToDisplayReward && respawnCounter < 1 && hitCount >= 5) {
+        if (!AdManager_Old.instance.DisableRV && AdManager_Old.timeToDisplayReward && respawnCounter < 1 && hitCount >= 5) {
             AdManager_Old.timeSinceLastRewardAsk = 0;
             ad = true;
 

@@ -179,7 +179,7 @@ public class Game : BaseClass {
 
     void Start () {
         Unlockable unlockable = Unlockable.lookup["themes"];
-        theme = Unlockable.lookup["themes"].current;
+        theme = unlockable.current;
         ColorManager.instance.colorSelect = () => {
             return (hasDied ? 0 : (int)Mathf.Floor(score / 10f)) + unlockable.selected;
         };

@@ -61,7 +61,7 @@ public class SettingsBase
 								// String elements are copied as they are; any other element type
 								// needs a constructor that takes the raw element, as the
 								// Unlockable and UnlockableItem types do with their dictionaries.
-								if (fields[i].FieldType.GetElementType() == typeof(string))
+								if (elementType == typeof(string))
 									arrayValue = list[k];
 								else
 									arrayValue = Activator.CreateInstance(elementType, list[k]);
@@ -411,8 +411,6 @@ public class UnlockScreen : Screen
         if (items != null)
 			for (int i = 0; i < items.Length; i++)
                 Destroy(items[i].gc);
-
-        unlockable = Unlockable.lookup[type];
 
         var unlockables = unlockable.items;
         items = new UnlockItem[unlockables.Length];
